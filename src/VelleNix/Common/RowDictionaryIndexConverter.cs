@@ -1,0 +1,25 @@
+using System;
+using System.Windows.Data;
+
+namespace VelleNix.Common
+{
+    /// <summary>
+    /// Looks up one cell of a RowDictionary for grid binding; the key comes from the binding's
+    /// ConverterParameter. Binding is one-way only.
+    /// </summary>
+    public class RowDictionaryIndexConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            RowDictionary dic = value as RowDictionary;
+            string key = parameter as string;
+            // A key missing from the row throws instead of returning null.
+            return dic[key];
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
