@@ -522,15 +522,17 @@ namespace VelleNix
                     record["Use"] = sum.ToString();
                     record["TargetType"] = compare;
                     all.Insert(index, record);
-                    // index is where the next group's subtotal row will be inserted. The first
-                    // group's own subtotal row is not yet in count, hence the extra 1. Later
-                    // groups start count at 1, which covers their subtotal row.
-                    index = (index == 0) ? index + count + 1 : index + count;
+                    // index is where the next group's subtotal row will be inserted: past this
+                    // group's subtotal row and its count detail rows.
+                    index = index + count + 1;
                     old = meter.TargetType;
-                    count = 1;
+                    count = 0;
                     sum = 0;
+                    record = new RowDictionary();
                 }
-                else
+                // The meter that opens a group is a detail row of it too; the blank trailing
+                // entry is not.
+                if (meter != meterList[meterList.Count - 1])
                 {
                     record["CustomerCode"] = meter.CustomerCode;
                     record["CustomerName"] = meter.CustomerName;

@@ -2,6 +2,7 @@
 // control that a user acts on has one public method or property doing what the user does.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 using System.Windows.Input;
@@ -154,6 +155,9 @@ namespace System.Windows.Controls
         public ObservableCollection<DataGridColumn> Columns { get; } = new ObservableCollection<DataGridColumn>();
         public event EventHandler<DataGridRowEventArgs> LoadingRow;
 
+        /// <summary>The rows shown, one per item.</summary>
+        public List<DataGridRow> Rows { get; } = new List<DataGridRow>();
+
         /// <summary>Showing the items raises LoadingRow for each, as the grid does.</summary>
         public IEnumerable ItemsSource
         {
@@ -161,10 +165,12 @@ namespace System.Windows.Controls
             set
             {
                 _itemsSource = value;
-                if (value == null)
-                    return;
-                foreach (object item in value)
-                    LoadingRow?.Invoke(this, new DataGridRowEventArgs(new DataGridRow { DataContext = item }));
+                Rows.Clear();
+                foreach (object item in value ?? new object[0])
+                {
+                    Rows.Add(new DataGridRow { DataContext = item });
+                    LoadingRow?.Invoke(this, new DataGridRowEventArgs(Rows[Rows.Count - 1]));
+                }
             }
         }
     }
