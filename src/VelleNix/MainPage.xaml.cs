@@ -893,9 +893,25 @@ namespace VelleNix
                 // Map position according to screen location
                 MapPoint pMap = MyMap.ScreenToMap(pScreen);
 
-                // On a line the marker follows the cursor's map position, and the previous marker
-                // is cleared first.
-                activeGraphic = new Graphic { Symbol = snapSymbol, Geometry = pMap };
+                // On a line the marker goes to the point of its segments closest to the cursor's
+                // map position, and the previous marker is cleared first.
+                MapPoint pSnap = null;
+                double minDistance = double.MaxValue;
+                foreach (ESRI.ArcGIS.Client.Geometry.PointCollection path in polyline.Paths)
+                {
+                    for (int i = 1; i < path.Count; i++)
+                    {
+                        MapPoint pOnLine = FindPointOnLineClosestToPoint(path[i - 1], path[i], pMap);
+                        double distance = (pOnLine.X - pMap.X) * (pOnLine.X - pMap.X) + (pOnLine.Y - pMap.Y) * (pOnLine.Y - pMap.Y);
+                        if (distance < minDistance)
+                        {
+                            minDistance = distance;
+                            pSnap = pOnLine;
+                        }
+                    }
+                }
+
+                activeGraphic = new Graphic { Symbol = snapSymbol, Geometry = pSnap };
                 graphicSnapLayer.Graphics.Clear();
                 graphicSnapLayer.Graphics.Add(activeGraphic);
 
