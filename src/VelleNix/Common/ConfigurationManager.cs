@@ -71,6 +71,7 @@ namespace VelleNix.Common
                     if (element.Attribute("key").Value == pKey)
                     {
                         element.Attribute("value").Value = pValue;
+                        AppSettings[pKey] = pValue;
                         break;
                     }
                 }
