@@ -23,7 +23,6 @@ namespace ESRI.ArcGIS.Client.Geometry
 
     public class MapPoint : Geometry
     {
-        public MapPoint() { }
         public MapPoint(double x, double y) { X = x; Y = y; }
 
         public double X { get; set; }

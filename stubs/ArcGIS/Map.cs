@@ -95,8 +95,15 @@ namespace ESRI.ArcGIS.Client
                 {
                     Query query = new Query { Where = "1 = 1", ReturnGeometry = true };
                     query.OutFields.Add("*");
-                    foreach (Graphic graphic in GisServer.Query(_url, query).Features)
-                        Graphics.Add(graphic);
+                    try
+                    {
+                        foreach (Graphic graphic in GisServer.Query(_url, query).Features)
+                            Graphics.Add(graphic);
+                    }
+                    catch (Exception error)
+                    {
+                        Console.WriteLine("FeatureLayer " + ID + " failed to load: " + error.Message);
+                    }
                     _loaded = true;
                 });
             }

@@ -7,9 +7,9 @@ using System.Windows;
 
 namespace System.Windows.Controls.DataVisualization.Charting
 {
-    public enum AxisOrientation { X, Y }
+    public enum AxisOrientation { X }
 
-    public enum AxisLocation { Auto, Left, Top, Right, Bottom }
+    public enum AxisLocation { Auto }
 
     public abstract class Axis : Control { }
 

@@ -91,7 +91,6 @@ namespace System.Windows
         internal Dictionary<string, object> NameScope;
         readonly List<FrameworkElement> _children = new List<FrameworkElement>();
 
-        public string Name { get; set; }
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
         public object DataContext { get; set; }

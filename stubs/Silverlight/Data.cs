@@ -16,9 +16,6 @@ namespace System.Windows.Data
 
     public class Binding
     {
-        public Binding() { }
-        public Binding(string path) { Path = path; }
-
         public string Path { get; set; }
         public object Source { get; set; }
         public string ElementName { get; set; }

@@ -89,10 +89,7 @@ namespace System.Windows
                 if (attribute.Name.NamespaceName == X)
                 {
                     if (name == "Name")
-                    {
                         _names[attribute.Value] = obj;
-                        ((FrameworkElement)obj).Name = attribute.Value;
-                    }
                     continue;
                 }
                 EventInfo info = type.GetEvent(name);
