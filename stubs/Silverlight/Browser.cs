@@ -1,9 +1,7 @@
 // Stand-in for what the Silverlight plug-in gets from the browser and the machine: HtmlPage
 // (confirm and submit), IsolatedStorageSettings (a file in the folder that VELLENIX_STORAGE
 // names) and the UI thread's Dispatcher queue.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace System.Windows.Browser

@@ -1,9 +1,7 @@
 // Stand-in for the Silverlight Toolkit's charting (System.Windows.Controls.DataVisualization.
 // Charting): series hold their items; a ColumnSeries makes one DataPoint per item.
-using System;
 using System.Collections;
 using System.Collections.ObjectModel;
-using System.Windows;
 
 namespace System.Windows.Controls.DataVisualization.Charting
 {

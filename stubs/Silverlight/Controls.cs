@@ -1,6 +1,5 @@
 // Stand-in for Silverlight's controls (System.Windows.Controls and the SDK's DataGrid). Each
 // control that a user acts on has one public method or property doing what the user does.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

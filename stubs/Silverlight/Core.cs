@@ -1,15 +1,11 @@
 // Stand-in for the Silverlight runtime's core types (System.Windows): element tree, resources,
 // Application and MessageBox. No drawing or layout.
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Data;
-using System.Windows.Media;
 using System.Windows.Resources;
 
 namespace System.Windows.Markup

@@ -1,7 +1,6 @@
 // Stand-in for Silverlight's data binding (System.Windows.Data): Path, Source, ElementName and
 // the inherited DataContext; read again when the source raises PropertyChanged, until a value
 // set from code replaces the bound one.
-using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;

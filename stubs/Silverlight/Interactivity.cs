@@ -1,6 +1,5 @@
 // Stand-in for Blend's System.Windows.Interactivity: Interaction.Triggers, EventTrigger and
 // trigger actions that find their target by TargetName.
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;

@@ -1,6 +1,5 @@
 // Stand-in for Silverlight's System.Windows.Media (brushes and colours), and one type for each
 // namespace that the app's files import without using.
-using System;
 using System.ComponentModel;
 using System.Globalization;
 

@@ -1,7 +1,6 @@
 // Stand-in for the Silverlight plug-in's run-time XAML loading (Application.LoadComponent):
 // builds the objects of an embedded .xaml onto its component. Attributes that name no property
 // or event of the element (layout: Grid.Row, Margin, ...) are read and dropped.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;

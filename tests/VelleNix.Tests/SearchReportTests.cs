@@ -11,7 +11,6 @@ using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Toolkit;
 using VelleNix.Classes;
-using VelleNix.Common;
 using Xunit;
 
 namespace VelleNix.Tests
