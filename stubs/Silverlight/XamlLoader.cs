@@ -26,11 +26,9 @@ namespace System.Windows
 
         internal static void Load(object component, Uri resourceLocator)
         {
-            string[] parts = resourceLocator.OriginalString.TrimStart('/').Split(new[] { ";component/" }, StringSplitOptions.None);
-            Assembly assembly = Assembly.Load(parts[0]);
-            foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
+            foreach (AssemblyName reference in component.GetType().Assembly.GetReferencedAssemblies())
                 Assembly.Load(reference);
-            XElement root = XDocument.Load(assembly.GetManifestResourceStream(parts[1])).Root;
+            XElement root = XDocument.Load(Application.GetResourceStream(resourceLocator).Stream).Root;
 
             XamlLoader loader = new XamlLoader(component);
             if (component is FrameworkElement element)
