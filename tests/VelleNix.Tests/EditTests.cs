@@ -71,6 +71,17 @@ namespace VelleNix.Tests
             Dispatcher.Run();
             Assert.NotSame(page, AppRunner.Page);
             Assert.Equal(valvesAfterReload, ((FeatureLayer)AppRunner.Page.Find<Map>("MyMap").Layers["Valves"]).Graphics.Count);
+
+            MainReport report = SearchReportTests.SelectArea(AppRunner.Page, new Envelope(0, 0, 20, 20));
+            Assert.Equal(answer ? "Khác=1" : "", SearchReportTests.Series(report, "ValveByType"));
+            Assert.StartsWith(answer ? "<5 Năm=1" : "", SearchReportTests.Series(report, "ValveByOld"));
+            AppRunner.Page.Find<ComboBox>("SelectLayer").SelectedIndex = 1;
+            Assert.Equal(answer ? "Tổng1" : "", AppRunner.Page.Find<TextBlock>("TotalValue").Text);
+            Assert.Equal(answer ? 1 : 0, AppRunner.Page.Find<DataGrid>("QueryDetailsDataGrid").Rows.Count);
+            SearchReportTests.Search(AppRunner.Page, "Van");
+            Dispatcher.Run();
+            Assert.Equal(3, SearchReportTests.Found(AppRunner.Page).Graphics.Count);
+            Assert.Empty(MessageBox.Shown);
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace VelleNix.Tests
             return (MainReport)page.Find<StackPanel>("MainPanel").Children[0];
         }
 
-        static string Series(MainReport report, string chart)
+        internal static string Series(MainReport report, string chart)
         {
             IEnumerable<ChartData> items = (IEnumerable<ChartData>)((ColumnSeries)report.Find<Chart>(chart).Series[0]).ItemsSource;
             return string.Join(", ", items.Select(o => o.ColumnName + "=" + o.ColumnValue));
@@ -34,12 +34,12 @@ namespace VelleNix.Tests
             return (string)binding.Converter.Convert(grid.Rows[row].DataContext, typeof(string), binding.ConverterParameter, CultureInfo.InvariantCulture);
         }
 
-        static GraphicsLayer Found(MainPage page)
+        internal static GraphicsLayer Found(MainPage page)
         {
             return (GraphicsLayer)page.Find<Map>("MyMap").Layers["MyGraphicsLayer"];
         }
 
-        static MainReport SelectArea(MainPage page, Envelope area)
+        internal static MainReport SelectArea(MainPage page, Envelope area)
         {
             page.Find<Button>("bntSelectQuery").Press();
             page.Find<Toolbar>("esriTools").Press(3);
@@ -48,7 +48,7 @@ namespace VelleNix.Tests
             return Report(page);
         }
 
-        static MainReport Search(MainPage page, string text)
+        internal static MainReport Search(MainPage page, string text)
         {
             page.Find<Button>("bntAttributeQuery").Press();
             MainReport report = Report(page);

@@ -16,6 +16,7 @@ namespace ESRI.ArcGIS.Client.Server
     public static class GisServer
     {
         static readonly Dictionary<string, List<Graphic>> Services = new Dictionary<string, List<Graphic>>();
+        static readonly Dictionary<List<Graphic>, string[]> Fields = new Dictionary<List<Graphic>, string[]>();
 
         static List<Graphic> Features(string url)
         {
@@ -34,6 +35,7 @@ namespace ESRI.ArcGIS.Client.Server
                         : p.Value.ValueKind == JsonValueKind.Number ? (p.Value.TryGetInt32(out int i) ? i : (object)p.Value.GetDouble()) : null;
                 features.Add(graphic);
             }
+            Fields[features] = features.SelectMany(o => o.Attributes.Keys).Distinct().ToArray();
             return Services[path] = features;
         }
 
@@ -69,7 +71,10 @@ namespace ESRI.ArcGIS.Client.Server
             return set;
         }
 
-        /// <summary>The layer's graphics become the service's features; new ones get the next OBJECTID.</summary>
+        /// <summary>
+        /// The layer's graphics become the service's features; new ones get the next OBJECTID. Each
+        /// holds every field of the service, null where it has no value.
+        /// </summary>
         public static void Save(string url, IEnumerable<Graphic> graphics)
         {
             List<Graphic> features = Features(url);
@@ -81,6 +86,8 @@ namespace ESRI.ArcGIS.Client.Server
                     copy.Attributes[pair.Key] = pair.Value;
                 if (!copy.Attributes.ContainsKey("OBJECTID"))
                     copy.Attributes["OBJECTID"] = next++;
+                foreach (string field in Fields[features].Where(o => !copy.Attributes.ContainsKey(o)))
+                    copy.Attributes[field] = null;
             }
             features.Clear();
             features.AddRange(saved);
