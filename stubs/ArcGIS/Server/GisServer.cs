@@ -16,7 +16,6 @@ namespace ESRI.ArcGIS.Client.Server
     public static class GisServer
     {
         static readonly Dictionary<string, List<Graphic>> Services = new Dictionary<string, List<Graphic>>();
-        static readonly Dictionary<List<Graphic>, string[]> Fields = new Dictionary<List<Graphic>, string[]>();
 
         static List<Graphic> Features(string url)
         {
@@ -35,7 +34,6 @@ namespace ESRI.ArcGIS.Client.Server
                         : p.Value.ValueKind == JsonValueKind.Number ? (p.Value.TryGetInt32(out int i) ? i : (object)p.Value.GetDouble()) : null;
                 features.Add(graphic);
             }
-            Fields[features] = features.SelectMany(o => o.Attributes.Keys).Distinct().ToArray();
             return Services[path] = features;
         }
 
@@ -78,6 +76,7 @@ namespace ESRI.ArcGIS.Client.Server
         public static void Save(string url, IEnumerable<Graphic> graphics)
         {
             List<Graphic> features = Features(url);
+            string[] fields = features.SelectMany(o => o.Attributes.Keys).Distinct().ToArray();
             int next = features.Select(o => o.Attributes.TryGetValue("OBJECTID", out object id) ? Convert.ToInt32(id) : 0).DefaultIfEmpty(0).Max() + 1;
             List<Graphic> saved = graphics.Select(o => new Graphic { Geometry = o.Geometry }).ToList();
             foreach ((Graphic graphic, Graphic copy) in graphics.Zip(saved))
@@ -86,7 +85,7 @@ namespace ESRI.ArcGIS.Client.Server
                     copy.Attributes[pair.Key] = pair.Value;
                 if (!copy.Attributes.ContainsKey("OBJECTID"))
                     copy.Attributes["OBJECTID"] = next++;
-                foreach (string field in Fields[features].Where(o => !copy.Attributes.ContainsKey(o)))
+                foreach (string field in fields.Where(o => !copy.Attributes.ContainsKey(o)))
                     copy.Attributes[field] = null;
             }
             features.Clear();
