@@ -29,7 +29,7 @@ namespace VelleNix
     {
         #region Variable Declaration
         private string toolMode;
-        private List<QueryFeatureClass> foundFeatureList = null;
+        private List<QueryFeatureClass> foundFeatureList = new List<QueryFeatureClass>();
         ResourceManager rm = null;
         private MainPage mainPage = null;
         private WindowPanel parent = null;
@@ -69,6 +69,8 @@ namespace VelleNix
         public MainReport()
         {
             InitializeComponent();
+            // Without a MainPage there is nothing to search through, so the search box is hidden.
+            txtSearch.Visibility = bntSearch.Visibility = Visibility.Collapsed;
             PipeType.SelectedIndex = 0;
            rm = new ResourceManager("VelleNix.Resources.SollenexResource", Assembly.GetExecutingAssembly());
            LoadMeterHeaderDataGrid();
@@ -89,6 +91,7 @@ namespace VelleNix
         public MainReport(List<QueryFeatureClass> pFoundFeatureList, WindowPanel pWindowPanel)
         {
             InitializeComponent();
+            txtSearch.Visibility = bntSearch.Visibility = Visibility.Collapsed;
             foundFeatureList = pFoundFeatureList;
             parent = pWindowPanel;
             PipeType.SelectedIndex = 0;
@@ -98,6 +101,7 @@ namespace VelleNix
         public MainReport(List<QueryFeatureClass> pFoundFeatureList)
         {
             InitializeComponent();
+            txtSearch.Visibility = bntSearch.Visibility = Visibility.Collapsed;
             foundFeatureList = pFoundFeatureList;
             PipeType.SelectedIndex = 0;
             rm = new ResourceManager("VelleNix.Resources.SollenexResource", Assembly.GetExecutingAssembly());
@@ -643,6 +647,7 @@ namespace VelleNix
         #region Private Events
         private void QueryTask_Failed(object sender, TaskFailedEventArgs args)
         {
+            MessageBox.Show("Query failed: " + args.Error);
         }
         private void QueryTask_ExecuteCompleted(object sender, QueryEventArgs args)
         {
@@ -766,8 +771,8 @@ namespace VelleNix
         }
         private void bntSearch_Click(object sender, RoutedEventArgs e)
         {
-            // mainPage is set only by the constructor taking a MainPage; under the other
-            // constructors this click throws.
+            // mainPage is set only by the constructor taking a MainPage; the other constructors
+            // hide the search box and button.
             mainPage.SearchValue = txtSearch.Text.Trim();
             mainPage.AttributeSearch();
             bntSearch.IsEnabled = false;
