@@ -13,8 +13,9 @@ namespace VelleNix.Common
         {
             RowDictionary dic = value as RowDictionary;
             string key = parameter as string;
-            // A key missing from the row throws instead of returning null.
-            return dic[key];
+            // A value that is not a row, such as a null data context, shows as empty. A key
+            // missing from a row throws instead of returning null.
+            return dic == null ? null : dic[key];
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
