@@ -37,9 +37,10 @@ namespace VelleNix.Common
             {
                 Stream stream = info.Stream;
                 XDocument xdoc = XDocument.Load(stream);
+                stream.Dispose();
                 
                 foreach (XElement element in xdoc.Descendants("appSettings")
-                                   .DescendantNodes())
+                                   .Descendants())
                 {
                     // Every child needs key and value attributes. A repeated key throws
                     // ArgumentException.
@@ -63,9 +64,10 @@ namespace VelleNix.Common
             {
                 Stream stream = info.Stream;
                 XDocument xdoc = XDocument.Load(stream);
+                stream.Dispose();
 
                 foreach (XElement element in xdoc.Descendants("appSettings")
-                                   .DescendantNodes())
+                                   .Descendants())
                 {
                     // Only the first entry with a matching key is changed.
                     if (element.Attribute("key").Value == pKey)
