@@ -152,6 +152,17 @@ namespace VelleNix.Tests
         }
 
         [Fact]
+        public void AReportWithoutTheMainPageChartsNoPipesAndOffersNoSearch()
+        {
+            AppRunner.Start();
+            MainReport report = new MainReport();
+
+            Assert.Equal("", Series(report, "PipeByType"));
+            Assert.Equal(Visibility.Collapsed, report.Find<UIElement>("txtSearch").Visibility);
+            Assert.Equal(Visibility.Collapsed, report.Find<UIElement>("bntSearch").Visibility);
+        }
+
+        [Fact]
         public void MeterGridGroupsEachMeterWithSubtotalsAndAGrandTotal()
         {
             string meters = "{\"features\": [" +
@@ -193,6 +204,8 @@ namespace VelleNix.Tests
             Assert.Equal(new[] { "Id", "NVT_CODE", "Material Id" }, grid.Columns.Select(o => (string)o.Header));
             Assert.Equal(new[] { "V01", "V02", "V03" }, Enumerable.Range(0, 3).Select(o => Cell(grid, o, 0)).OrderBy(o => o));
             Assert.Equal("Tổng3", page.Find<TextBlock>("TotalValue").Text);
+            Binding binding = ((DataGridTextColumn)grid.Columns[0]).Binding;
+            Assert.Null(binding.Converter.Convert(null, typeof(string), binding.ConverterParameter, CultureInfo.InvariantCulture));
 
             layer.SelectedIndex = 0;
             Assert.Equal(new[] { "PipeId", "Name", "Đường Kính" }, grid.Columns.Select(o => (string)o.Header));
