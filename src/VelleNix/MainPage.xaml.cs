@@ -757,11 +757,9 @@ namespace VelleNix
                 double yx = extent.Width / extent.Height;
                 double yxEnvelope = envelope.Width / envelope.Height;
                 Envelope zoomExtent = null;
-                double width;
                 double zoom;
                 if (yxEnvelope > yx)
                 {
-                    width = MyMap.Width;
                     // The factor is how many box widths fit in the current extent. For a 1000-wide
                     // extent and a 250-wide box, zoom is 4, so the new extent is 4000 wide and
                     // centred on the box centre.
@@ -775,7 +773,6 @@ namespace VelleNix
                 }
                 else
                 {
-                    double height = MyMap.Height;
                     zoom = extent.Height / envelope.Height;
                     double zoomHeight = extent.Height * zoom;
                     zoomExtent = new Envelope(
