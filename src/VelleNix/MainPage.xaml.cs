@@ -560,13 +560,13 @@ namespace VelleNix
             if (foundFeatureList.Count > 0)
             {
                 // Search the selected layer
-                var foundFeaturePipes = foundFeatureList.Where(o => o.FeatureClassName.Equals(layerName)).ToList();
+                var foundLayerFeatures = foundFeatureList.Where(o => o.FeatureClassName.Equals(layerName)).ToList();
 
-                if (foundFeaturePipes.Count > 0)
+                if (foundLayerFeatures.Count > 0)
                 {
                     // Reset columns and data based on fields from settings
-                    string[] header = foundFeaturePipes[0].HeaderForSearch.Split(',');
-                    string[] outputField = foundFeaturePipes[0].FeatureOutFieldForSearch.Split(',');
+                    string[] header = foundLayerFeatures[0].HeaderForSearch.Split(',');
+                    string[] outputField = foundLayerFeatures[0].FeatureOutFieldForSearch.Split(',');
 
                     // Check is it equal to the number of output fields as the number of columns
                     if (outputField.Length == header.Length)
@@ -584,21 +584,21 @@ namespace VelleNix
                         }
 
                         // Loop through found featues and bind the definition field and the data
-                        ObservableCollection<RowDictionary> rowsPipes = new ObservableCollection<RowDictionary>();
-                        foreach (QueryFeatureClass item in foundFeaturePipes)
+                        ObservableCollection<RowDictionary> rows = new ObservableCollection<RowDictionary>();
+                        foreach (QueryFeatureClass item in foundLayerFeatures)
                         {
-                            RowDictionary currentRow3 = new RowDictionary();
-                            foreach (var temp in outputField)
+                            RowDictionary currentRow = new RowDictionary();
+                            foreach (var fieldName in outputField)
                             {
                                 // Each search output field must be present in the feature's
                                 // returned attributes.
-                                currentRow3[temp] = item.FoundFeature.Attributes[temp];
+                                currentRow[fieldName] = item.FoundFeature.Attributes[fieldName];
                             }
-                            rowsPipes.Add(currentRow3);
+                            rows.Add(currentRow);
                         }
 
-                        QueryDetailsDataGrid.ItemsSource = rowsPipes;
-                        this.TotalValue.Text = rm.GetString("Total") + rowsPipes.Count.ToString();
+                        QueryDetailsDataGrid.ItemsSource = rows;
+                        this.TotalValue.Text = rm.GetString("Total") + rows.Count.ToString();
                     }
                 }
             }
@@ -803,9 +803,9 @@ namespace VelleNix
                 {
                     if (HtmlPage.Window.Confirm(rm.GetString("QuestForEdit")))
                     {
-                        ESRI.ArcGIS.Client.Editor pevtEditor = MyEditorWidget.DataContext as ESRI.ArcGIS.Client.Editor;
+                        ESRI.ArcGIS.Client.Editor editor = MyEditorWidget.DataContext as ESRI.ArcGIS.Client.Editor;
 
-                        ICommand action = pevtEditor.Save;
+                        ICommand action = editor.Save;
                         action.Execute(null);
                     }
                 }
@@ -946,9 +946,9 @@ namespace VelleNix
         private bool CheckDataChange()
         {
             bool flag = false;
-            ESRI.ArcGIS.Client.Editor pevtEditor = MyEditorWidget.DataContext as ESRI.ArcGIS.Client.Editor;
+            ESRI.ArcGIS.Client.Editor editor = MyEditorWidget.DataContext as ESRI.ArcGIS.Client.Editor;
 
-            foreach (var layer in pevtEditor.GraphicsLayers)
+            foreach (var layer in editor.GraphicsLayers)
             {
                 if (layer is FeatureLayer)
                 {
