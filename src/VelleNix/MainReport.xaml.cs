@@ -173,8 +173,8 @@ namespace VelleNix
                     break;
             }
             Style dataPointStyle = new Style(typeof(ColumnDataPoint));
-            SolidColorBrush widthBrush = new SolidColorBrush(GetColor(pType));
-            Setter backgroundSetter = new Setter(Control.BackgroundProperty, widthBrush);
+            SolidColorBrush backgroundBrush = new SolidColorBrush(GetColor(pType));
+            Setter backgroundSetter = new Setter(Control.BackgroundProperty, backgroundBrush);
             dataPointStyle.Setters.Add(backgroundSetter);
             columnSeries.ColumnWidth = 30;
 
@@ -269,8 +269,8 @@ namespace VelleNix
             columnSeries.IndependentValuePath = "ColumnName";
             columnSeries.ItemsSource = pDataList;
             Style dataPointStyle = new Style(typeof(ColumnDataPoint));
-            SolidColorBrush widthBrush = new SolidColorBrush(Colors.Orange);
-            Setter backgroundSetter = new Setter(Control.BackgroundProperty, widthBrush);
+            SolidColorBrush backgroundBrush = new SolidColorBrush(Colors.Orange);
+            Setter backgroundSetter = new Setter(Control.BackgroundProperty, backgroundBrush);
             dataPointStyle.Setters.Add(backgroundSetter);
             columnSeries.ColumnWidth = 35;
             columnSeries.DataPointStyle = dataPointStyle;
@@ -323,7 +323,7 @@ namespace VelleNix
                 case 8:
                 case 9:
                 case 10:
-                    color = Colors.Blue; ;
+                    color = Colors.Blue;
                     break;
             }
             return color;
