@@ -11,7 +11,7 @@ namespace VelleNix.Common
         /// </summary>
         /// <param name="pGeometryList">pGeometryList</param>
         /// <returns></returns>
-        public static Envelope GetEnvelope(List<Geometry> pGeometryList, double radio)
+        public static Envelope GetEnvelope(List<Geometry> pGeometryList, double margin)
         {
             Envelope fullExtent = new Envelope();
             // Get the extent of all the graphics on the layer
@@ -26,10 +26,10 @@ namespace VelleNix.Common
 
                 // Null extents are skipped. If no extent remains, Max and Min on the empty
                 // sequence throw InvalidOperationException.
-                fullExtent.XMax = graphicExtents.Where(o => o != null).Select(o => o.XMax).Max() + radio;
-                fullExtent.YMax = graphicExtents.Where(o => o != null).Select(o => o.YMax).Max() + radio;
-                fullExtent.XMin = graphicExtents.Where(o => o != null).Select(o => o.XMin).Min() - radio;
-                fullExtent.YMin = graphicExtents.Where(o => o != null).Select(o => o.YMin).Min() - radio;
+                fullExtent.XMax = graphicExtents.Where(o => o != null).Select(o => o.XMax).Max() + margin;
+                fullExtent.YMax = graphicExtents.Where(o => o != null).Select(o => o.YMax).Max() + margin;
+                fullExtent.XMin = graphicExtents.Where(o => o != null).Select(o => o.XMin).Min() - margin;
+                fullExtent.YMin = graphicExtents.Where(o => o != null).Select(o => o.YMin).Min() - margin;
             }
 
             return fullExtent;

@@ -93,8 +93,8 @@ namespace VelleNix.Common
 
         public static bool IsInterger(string pInput)
         {
-            string[] replacespstring = { ",", "." };
-            return IsInteger(pInput, replacespstring);
+            string[] replaceString = { ",", "." };
+            return IsInteger(pInput, replaceString);
         }
 
         public static bool IsInterger(object pInput)
@@ -102,8 +102,8 @@ namespace VelleNix.Common
             // A null object returns false before ToString is reached.
             if (pInput == null)
                 return false;
-            string[] replacespstring = { ",", "." };
-            return IsInteger(pInput.ToString(), replacespstring);
+            string[] replaceString = { ",", "." };
+            return IsInteger(pInput.ToString(), replaceString);
         }
 
         /// <summary>
