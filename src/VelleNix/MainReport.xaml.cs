@@ -503,7 +503,7 @@ namespace VelleNix
             // can be written whenever the type changes. The only caller passes a non-empty list,
             // which meterList[0] needs.
             List<MeterClass> meterList = pMeterList.OrderBy(o => o.TargetType).ToList();
-            string old = meterList[0].TargetType, compare = string.Empty;
+            string old = meterList[0].TargetType, blank = string.Empty;
             int count = 0, index = 0;
             double total = 0, sum = 0;
 
@@ -521,10 +521,10 @@ namespace VelleNix
                     // subtotal rows and swap in the translated group name. Both must change
                     // together.
                     record["CustomerCode"] = old + " (" + count.ToString() + ")";
-                    record["CustomerName"] = compare;
-                    record["Address"] = compare;
+                    record["CustomerName"] = blank;
+                    record["Address"] = blank;
                     record["Use"] = sum.ToString();
-                    record["TargetType"] = compare;
+                    record["TargetType"] = blank;
                     all.Insert(index, record);
                     // index is where the next group's subtotal row will be inserted: past this
                     // group's subtotal row and its count detail rows.
@@ -555,10 +555,10 @@ namespace VelleNix
             // The " : " in this label marks the grand-total row for MeterGrid_LoadingRow, and
             // "TTT" is replaced there with the resource text.
             summary["CustomerCode"] = "TTT : ";
-            summary["CustomerName"] = compare;
-            summary["Address"] = compare;
+            summary["CustomerName"] = blank;
+            summary["Address"] = blank;
             summary["Use"] = total.ToString();
-            summary["TargetType"] = compare;
+            summary["TargetType"] = blank;
             all.Add(summary);
 
             MeterGrid.ItemsSource = all;
